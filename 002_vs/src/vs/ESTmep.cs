@@ -1,0 +1,892 @@
+using System;
+using System.Collections;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
+using System.Threading;
+
+internal unsafe partial class Module1
+{
+    internal static void delete(void* A_0, void* A_1, c.__clr_placement_new_t A_2)
+    {
+    }
+    internal static void delete(void* what)
+    {
+        ayt(MemoryTracker(), what);
+    }
+    internal static void FreeTracked(void* what)
+    {
+        ayt(MemoryTracker(), what);
+    }
+    internal static void UpdateJobFromAPI(RowMarker* items)
+    {
+        if (gApp != null)
+            aia(gApp, items);
+    }
+    internal static void UpdateServiceFromAPI()
+    {
+        if (gApp != null)
+            aib(gApp);
+    }
+    internal static void HandleFrame(EstDuctFrame* frame)
+    {
+        ajs(frame);
+    }
+    internal static int HandleSetState(EstDuctFrame* frame, CommandEvt* evt)
+    {
+        aja(frame, 0L, 1);
+        return 0;
+    }
+    internal static int HandleReset(EstDuctFrame* frame, CommandEvt* evt)
+    {
+        alr(frame);
+        return 0;
+    }
+    internal static int HandleStateCommand(EstDuctFrame* frame, CommandEvt* evt)
+    {
+        uint state;
+        int index = -1;
+        uint commandId = ase(evt);
+        if (commandId - 31000u <= 4u)
+        {
+            state = 1u;
+            index = (int)commandId - 31000;
+        }
+        else
+        {
+            switch (commandId)
+            {
+            case 802:
+                state = 5u;
+                break;
+            case 803:
+                state = 6u;
+                break;
+            case 804:
+                state = 8u;
+                break;
+            case 805:
+                state = 3u;
+                break;
+            case 806:
+                state = 4u;
+                break;
+            case 822:
+                state = 2u;
+                break;
+            case 827:
+                state = 7u;
+                break;
+            default:
+                return 0;
+            }
+        }
+        akt(frame, state, index);
+        return 0;
+    }
+    internal static int HandleAppCommand(EstDuctFrame* frame, CommandEvt* evt)
+    {
+        azu((AppFrame*)frame);
+        return 0;
+    }
+    internal static int HandleToggleCommand(EstDuctFrame* frame, CommandEvt* evt)
+    {
+        int toggle = ((ase(evt) == 809) ? 1 : 0);
+        return ale(frame, 255, toggle, 0, 0L);
+    }
+    internal static void RefreshDatabase(EstDuctFrame* frame)
+    {
+        long windowHandle = (frame != null) ? ash((Window*)frame) : 0L;
+        bgr(Database(), windowHandle);
+    }
+    internal static int InitialiseAll()
+    {
+        RegisterJoblibClasses(1);
+        RegisterPatlibClasses(1);
+        RegisterReportClasses();
+        RegisterBarCodes();
+        RegisterScriptingClasses();
+        RegisterWinClasses();
+        RegisterTakeoffClasses(1);
+        bhz(GetAppVar());
+        return 1;
+    }
+    internal static uint LogAndGetTicks(EstDuctFrame* frame, MapText* log)
+    {
+        if (log != null)
+        {
+            bif(GetAppVar());
+            bih(GetAppVar(), log);
+        }
+        return GetTickCount();
+    }
+    [System.Security.SecuritySafeCritical]
+    internal static FabricationUI.FabRibbon ReadRibbonHandle(HandleWrapper* wrapper)
+    {
+        IntPtr intPtr = new IntPtr(*(long*)wrapper);
+        GCHandle gCHandle = GCHandle.FromIntPtr(intPtr);
+        FabricationUI.FabRibbon fabRibbon = (FabricationUI.FabRibbon)gCHandle.Target;
+        return fabRibbon;
+    }
+    [System.Security.SecuritySafeCritical]
+    internal static FabricationUI.FabRibbon ReadRibbonHandleCopy(HandleWrapper* wrapper)
+    {
+        IntPtr intPtr = new IntPtr(*(long*)wrapper);
+        GCHandle gCHandle = GCHandle.FromIntPtr(intPtr);
+        FabricationUI.FabRibbon fabRibbon = (FabricationUI.FabRibbon)gCHandle.Target;
+        return fabRibbon;
+    }
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static HandleWrapper* SetRibbonHandle(HandleWrapper* wrapper, FabricationUI.FabRibbon ribbon)
+    {
+        IntPtr intPtr = new IntPtr(*(long*)wrapper);
+        GCHandle gCHandle = GCHandle.FromIntPtr(intPtr);
+        gCHandle.Target = ribbon;
+        return wrapper;
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static void FreeRibbonHandle(HandleWrapper* wrapper)
+    {
+        IntPtr intPtr = new IntPtr(*(long*)wrapper);
+        GCHandle gCHandle = GCHandle.FromIntPtr(intPtr);
+        gCHandle.Free();
+        *(long*)wrapper = 0;
+    }
+    [System.Security.SecuritySafeCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static HandleWrapper* AllocRibbonHandle(HandleWrapper* wrapper)
+    {
+        IntPtr intPtr = GCHandle.ToIntPtr(GCHandle.Alloc(null));
+        *(long*)wrapper = intPtr.ToInt64();
+        return wrapper;
+    }
+    internal static void ResetAv(FieldToken* value)
+    {
+        any(value, 0);
+    }
+    internal static void ResetAu(FieldHandle* value)
+    {
+        aoa(value, 0);
+    }
+    internal static void ResetAw(RowSpan* value)
+    {
+        aoc(value, 0);
+    }
+    internal static void ResetAq(RowMarker* value)
+    {
+        aoe(value, 0);
+    }
+    internal static void ResetAt(CellDescriptor* value)
+    {
+        anb(value);
+    }
+    internal static void ResetAr(TextCursor* value)
+    {
+        ani(value, 0);
+    }
+    internal static void ResetAo(CellIndex* value)
+    {
+        ano(value);
+    }
+    internal static void ResetAp(CellCursor* value)
+    {
+        ant(value);
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static ValueType GetStoredValue()
+    {
+        if (agt != 0)
+        {
+            IntPtr intPtr = new IntPtr(agt);
+            return GCHandle.FromIntPtr(intPtr);
+        }
+        return null;
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static void SetStoredValue(object value)
+    {
+        agt = 0;
+        aot(value);
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool HasStoredValue()
+    {
+        return aou() != null;
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static void AcquireLockCount()
+    {
+        if (!HasStoredValue())
+        {
+            SetStoredValue(new object());
+            agu = 0;
+        }
+        agu = agu + 1;
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static void ReleaseLockCount()
+    {
+        agu = agu + (-1);
+        if (agu == 0)
+        {
+            aov();
+        }
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static void EnterMonitor()
+    {
+        Monitor.Enter(aou());
+    }
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static void ExitMonitor()
+    {
+        Monitor.Exit(aou());
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool TryEnterMonitor()
+    {
+        bool result = false;
+        if (HasStoredValue())
+        {
+            EnterMonitor();
+            result = true;
+        }
+        return result;
+    }
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool TryExitMonitor()
+    {
+        bool result = false;
+        if (HasStoredValue())
+        {
+            ExitMonitor();
+            result = true;
+        }
+        return result;
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsInitialised()
+    {
+        AcquireLockCount();
+        return HasStoredValue();
+    }
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static void ReleaseInitialised()
+    {
+        ReleaseLockCount();
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static int _initatexit_m()
+    {
+        bool result = true;
+        int result2 = 0;
+        if (((IsInitialised()) == result))
+        {
+            IntPtr intPtr = Marshal.AllocHGlobal(256);
+            agr = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+            agv = agr;
+            ags = 32ul;
+            result2 = 1;
+        }
+        return result2;
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static int _initatexit_app_domain()
+    {
+        bool result = true;
+        if (((IsInitialised()) == result))
+        {
+            IntPtr intPtr = Marshal.AllocHGlobal(256);
+            __onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+            __onexitend_app_domain = __onexitbegin_app_domain;
+            __exit_list_size_app_domain = 32ul;
+        }
+        return 1;
+    }
+    internal static void ThrowNestedException(Exception innerException, Exception nestedException)
+    {
+        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+    }
+    internal static void ThrowModuleLoadException(string errorMessage)
+    {
+        throw new b.ModuleLoadException(errorMessage);
+    }
+    internal static void ThrowModuleLoadExceptionWithInner(string errorMessage, Exception innerException)
+    {
+        throw new b.ModuleLoadException(errorMessage, innerException);
+    }
+    internal static void RegisterUnloadHandler(EventHandler handler)
+    {
+        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+    }
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool __scrt_is_safe_for_managed_code()
+    {
+        uint reason = __scrt_native_dllmain_reason;
+        switch (reason)
+        {
+        case 0:
+        case 1:
+            return false;
+        }
+        return true;
+    }
+    [System.Security.SecuritySafeCritical]
+    internal static int KeepCookieAlive(void* cookie)
+    {
+        GC.KeepAlive(int.MaxValue);
+        return 0;
+    }
+    [System.Security.SecuritySafeCritical]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool ShouldRunExitCallbacks()
+    {
+        return (apn() && !ahd) || (apo() && !ahj && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized);
+    }
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool GetExitFlag()
+    {
+        return ahb;
+    }
+    internal static void ResetFieldAhf()
+    {
+        ahf = 0;
+    }
+    internal static void ResetFieldAgw()
+    {
+        agw = 0;
+    }
+    internal static void ResetFieldAhh()
+    {
+        ahh = false;
+    }
+    internal static void ResetProgressAhi()
+    {
+        ahi = b.Progress.NotStarted;
+    }
+    internal static void ResetProgressAgy()
+    {
+        agy = b.Progress.NotStarted;
+    }
+    internal static void ResetProgressAhk()
+    {
+        ahk = b.Progress.NotStarted;
+    }
+    internal static void ResetProgressAha()
+    {
+        aha = b.Progress.NotStarted;
+    }
+    [System.Security.SecuritySafeCritical]
+    internal static void ReportDefaultAppDomainFailure(b.LanguageSupport* support)
+    {
+        WriteLoadError((PointerWrapper*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        apr();
+    }
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static void ReportUnloadRegistrationFailure(b.LanguageSupport* support)
+    {
+        WriteLoadError((PointerWrapper*)support, "The C++ module failed to load during registration for the unload events.\n");
+        RegisterUnloadHandler(new EventHandler(OnModuleUnload));
+    }
+    [System.Security.SecurityCritical]
+    internal static void RunAppExitCallback()
+    {
+        _app_exit_callback();
+    }
+    [System.Security.SecurityCritical]
+    internal static int RunExitCallbacks(void* cookie)
+    {
+        _exit_callback();
+        ahd = false;
+        if (ahg)
+        {
+            _cexit();
+            __scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
+            ahg = false;
+        }
+        ahj = false;
+        return 0;
+    }
+    [PrePrepareMethod]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    [System.Security.SecurityCritical]
+    internal static void OnModuleUnload(object _, EventArgs __)
+    {
+        if (ahf != 0)
+        {
+            if ((System.Threading.Interlocked.Exchange(ref agw, 1)) == 0)
+            {
+                bool flag = (System.Threading.Interlocked.Decrement(ref ahe)) == 0;
+                RunAppExitCallback();
+                if (flag)
+                {
+                    aqi();
+                }
+            }
+        }
+    }
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    internal static void HandleUnloadFailure(b.LanguageSupport* support, Exception innerException)
+    {
+        try
+        {
+            bool flag = (System.Threading.Interlocked.Decrement(ref ahe)) == 0;
+            RunAppExitCallback();
+            if (flag)
+            {
+                aqi();
+            }
+        }
+        catch (Exception nestedException)
+        {
+            ThrowNestedException(innerException, nestedException);
+        }
+        catch
+        {
+            ThrowNestedException(innerException, null);
+        }
+    }
+    [System.Security.SecurityCritical]
+    internal static b.LanguageSupport* AllocLoadError(b.LanguageSupport* support)
+    {
+        AllocLoadErrorHandle((PointerWrapper*)support);
+        return support;
+    }
+    [System.Security.SecurityCritical]
+    internal static void FreeLoadError(b.LanguageSupport* support)
+    {
+        FreeLoadErrorHandle((PointerWrapper*)support);
+    }
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static void LoadModuleSafely(b.LanguageSupport* support)
+    {
+        bool flag = false;
+        RuntimeHelpers.PrepareConstrainedRegions();
+        try
+        {
+            WriteLoadError((PointerWrapper*)support, "The C++ module failed to load.\n");
+            RuntimeHelpers.PrepareConstrainedRegions();
+            try
+            {
+            }
+            finally
+            {
+                System.Threading.Interlocked.Increment(ref ahe);
+                flag = true;
+            }
+            aqf(support);
+        }
+        catch (Exception innerException)
+        {
+            if (flag)
+            {
+                HandleUnloadFailure(support, innerException);
+            }
+            ThrowModuleLoadExceptionWithInner(ReadLoadError((PointerWrapper*)support), innerException);
+        }
+        catch
+        {
+            if (flag)
+            {
+                HandleUnloadFailure(support, null);
+            }
+            ThrowModuleLoadExceptionWithInner(ReadLoadError((PointerWrapper*)support), null);
+        }
+    }
+    [System.Security.SecuritySafeCritical]
+    internal static string ReadLoadError(PointerWrapper* wrapper)
+    {
+        IntPtr intPtr = new IntPtr(*(long*)wrapper);
+        GCHandle gCHandle = GCHandle.FromIntPtr(intPtr);
+        string result = (string)gCHandle.Target;
+        return result;
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static PointerWrapper* WriteLoadError(PointerWrapper* wrapper, string message)
+    {
+        IntPtr intPtr = new IntPtr(*(long*)wrapper);
+        GCHandle gCHandle = GCHandle.FromIntPtr(intPtr);
+        gCHandle.Target = message;
+        return wrapper;
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static void FreeLoadErrorHandle(PointerWrapper* wrapper)
+    {
+        IntPtr intPtr = new IntPtr(*(long*)wrapper);
+        GCHandle gCHandle = GCHandle.FromIntPtr(intPtr);
+        gCHandle.Free();
+        *(long*)wrapper = 0;
+    }
+    [System.Security.SecuritySafeCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static PointerWrapper* AllocLoadErrorHandle(PointerWrapper* wrapper)
+    {
+        IntPtr intPtr = GCHandle.ToIntPtr(GCHandle.Alloc(null));
+        *(long*)wrapper = intPtr.ToInt64();
+        return wrapper;
+    }
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static System.ModuleHandle GetThisModuleHandle()
+    {
+        return typeof(b.ThisModule).Module.ModuleHandle;
+    }
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static delegate*<void*> ResolveMethodPointer(delegate*<void*> methodToken)
+    {
+        IntPtr intPtr;
+        {
+            RuntimeMethodHandle runtimeMethodHandle;
+            {
+                ModuleHandle moduleHandle = GetThisModuleHandle();
+                runtimeMethodHandle = moduleHandle.ResolveMethodHandle((int)(nint)methodToken);
+            }
+            intPtr = runtimeMethodHandle.GetFunctionPointer();
+        }
+        return (delegate*<void*>)intPtr.ToPointer();
+    }
+}
+
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=24)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct MapText {
+    private long _storage;
+    [System.Runtime.CompilerServices.SpecialName]
+    public static unsafe void ResetMapText(MapText* mapText) => Module1.aqw(mapText);
+}
+
+namespace b
+{
+    [System.Serializable]
+    class ModuleLoadException : Exception {
+        public const string Nested = "A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n";
+        protected ModuleLoadException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+        public ModuleLoadException(string message, Exception innerException) : base(message, innerException) { }
+        public ModuleLoadException(string message) : base(message) { }
+    }
+
+    [System.Serializable]
+    class ModuleLoadExceptionHandlerException : ModuleLoadException {
+        private const string formatString = "\n{0}: {1}\n--- Start of primary exception ---\n{2}\n--- End of primary exception ---\n\n--- Start of nested exception ---\n{3}\n--- End of nested exception ---\n";
+        private Exception _nestedException;
+        protected ModuleLoadExceptionHandlerException(SerializationInfo info, StreamingContext context) : base(info, context) {
+            NestedException = (Exception)info.GetValue("NestedException", typeof(Exception));
+            GC.KeepAlive(this);
+        }
+        public ModuleLoadExceptionHandlerException(string message, Exception innerException, Exception nestedException) : base(message, innerException) {
+            NestedException = nestedException;
+        }
+        public Exception NestedException {
+            get {
+                return _nestedException;
+            }
+            set {
+                _nestedException = value;
+            }
+        }
+        public override string ToString() {
+            object[] array = new object[4];
+            string text = ((InnerException == null) ? String.Empty : InnerException.ToString());
+            string text2 = ((NestedException == null) ? String.Empty : NestedException.ToString());
+            array[0] = GetType();
+            array[1] = ((Message != null) ? Message : String.Empty);
+            array[2] = ((text != null) ? text : String.Empty);
+            array[3] = ((text2 != null) ? text2 : String.Empty);
+            string result = String.Format(formatString, array);
+            GC.KeepAlive(this);
+            return result;
+        }
+        [System.Security.SecurityCritical]
+        public override void GetObjectData(SerializationInfo info, StreamingContext context) {
+            base.GetObjectData(info, context);
+            Exception nestedException = NestedException;
+            info.AddValue("NestedException", nestedException, typeof(Exception));
+            GC.KeepAlive(this);
+        }
+    }
+
+    class ModuleUninitializer : Stack {
+        private static object @lock = new object();
+        internal static ModuleUninitializer _ModuleUninitializer = new ModuleUninitializer();
+        [System.Security.SecuritySafeCritical]
+        internal void AddHandler(EventHandler handler) {
+            bool lockTaken = false;
+            System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
+            try {
+                System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
+                Monitor.Enter(@lock, ref lockTaken);
+                System.Runtime.CompilerServices.RuntimeHelpers.PrepareDelegate(handler);
+                Push(handler);
+            } finally {
+                if (lockTaken) {
+                    Monitor.Exit(@lock);
+                }
+            }
+        }
+        [System.Security.SecurityCritical]
+        static ModuleUninitializer() { }
+        [System.Security.SecuritySafeCritical]
+        private ModuleUninitializer() {
+            EventHandler handlerEventHandler = new EventHandler(SingletonDomainUnload);
+            AppDomain.CurrentDomain.DomainUnload += handlerEventHandler;
+            AppDomain.CurrentDomain.ProcessExit += handlerEventHandler;
+        }
+        [System.Runtime.ConstrainedExecution.PrePrepareMethod]
+        [System.Security.SecurityCritical]
+        private void SingletonDomainUnload(object source, EventArgs arguments) {
+            bool lockTaken = false;
+            System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
+            try {
+                System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
+                Monitor.Enter(@lock, ref lockTaken);
+                IEnumerator enumerator = GetEnumerator();
+                try {
+                    while (enumerator.MoveNext()) {
+                        ((EventHandler)enumerator.Current).Invoke(source, arguments);
+                    }
+                } finally {
+                    IDisposable disposable = enumerator as IDisposable;
+                    if (disposable != null) {
+                        disposable.Dispose();
+                    }
+                }
+            } finally {
+                if (lockTaken) {
+                    Monitor.Exit(@lock);
+                }
+            }
+        }
+    }
+}
+
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 27)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock27 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 28)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock28 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 29)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock29 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 30)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock30 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 31)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock31 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 32)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock32 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 33)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock33 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 34)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock34 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 35)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock35 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 36)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock36 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 37)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock37 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 38)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock38 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 39)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock39 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 40)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock40 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 41)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock41 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 44)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock44 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 45)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock45 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 20)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock20 {
+    private int _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 28)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock28b {
+    private int _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 36)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock36b {
+    private int _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 44)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock44b {
+    private int _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 52)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock52 {
+    private int _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 60)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock60 {
+    private int _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 12)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock12 {
+    private int _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 32)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct ActivateEvt {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 120)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct AddressBookDatabase {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 360)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct JalranixADPWrapper {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 16)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct JalranixIDSDKWrapper {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 848)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct AppAboutDlg {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 2216)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct AppEntry {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 456)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct AppFrame {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 944)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct AppWelcomeForm {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 24)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock24 {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 40)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock40b {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 24)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct OpaqueBlock24b {
+    private long _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 16)]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct BatchCombineOptions {
+    private int _storage;
+}
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 11400)]
+[System.Runtime.CompilerServices.UnsafeValueType]
+[System.Runtime.CompilerServices.NativeCppClass]
+struct BatchConfig {
+    private long _storage;
+}
