@@ -66,23 +66,20 @@ internal unsafe partial class Module1
     }
     internal static void _exit_callback()
     {
-        if (agr != null)
-        {
-            Marshal.FreeHGlobal(new IntPtr(agr));
-            agr = null;
-            agv = null;
-            ags = 0;
-            ReleaseInitialised();
-        }
+        FreeExitList(ref agr, ref agv, ref ags);
     }
     internal static void _app_exit_callback()
     {
-        if (__onexitbegin_app_domain != null)
+        FreeExitList(ref __onexitbegin_app_domain, ref __onexitend_app_domain, ref __exit_list_size_app_domain);
+    }
+    private static void FreeExitList(ref void* begin, ref void* end, ref ulong size)
+    {
+        if (begin != null)
         {
-            Marshal.FreeHGlobal(new IntPtr(__onexitbegin_app_domain));
-            __onexitbegin_app_domain = null;
-            __onexitend_app_domain = null;
-            __exit_list_size_app_domain = 0;
+            Marshal.FreeHGlobal(new IntPtr(begin));
+            begin = null;
+            end = null;
+            size = 0;
             ReleaseInitialised();
         }
     }
