@@ -66,9 +66,12 @@ namespace Fabrication.Tests
             AddinFolder.Write(folder, "Good", typeof(GoodAddin), AddinFolder.GoodId);
             AddinFolder.Write(folder, "Duplicate", typeof(GoodAddin), AddinFolder.GoodId);
             AddinFolder.Write(folder, "Throwing", typeof(ThrowingAddin), Guid.NewGuid().ToString());
+            string oneLine = Path.Combine(folder, "Throwing.addin");
+            File.WriteAllText(oneLine, string.Concat(File.ReadAllLines(oneLine).Select(line => line.Trim())));
             AddinFolder.Write(folder, "NotAnAddin", typeof(NotAnAddin), Guid.NewGuid().ToString());
             AddinFolder.Write(folder, "Missing", typeof(GoodAddin), Guid.NewGuid().ToString(), "Missing.dll");
             AddinFolder.Write(folder, "Internal", typeof(GoodAddin), Guid.NewGuid().ToString(), kind: "InternalApplication");
+            File.WriteAllText(Path.Combine(folder, "Broken.addin"), "<FabricationAddIns><AddIn Type=\"Application\">");
 
             Dictionary<AddIn, Exception> failures = null;
             Assert.True(AddInManager.Load(ref failures));
@@ -81,10 +84,11 @@ namespace Fabrication.Tests
             Assert.Equal(2, AddInManager.AddinCount());
             Assert.All(AddInManager.EnumerateAssembly(), file => Assert.Equal(typeof(GoodAddin).Assembly.Location, file));
             Dictionary<string, Type> rejected = failures.ToDictionary(failure => failure.Key.Name, failure => failure.Value.GetType());
-            Assert.Equal(3, rejected.Count);
+            Assert.Equal(4, rejected.Count);
             Assert.Equal(typeof(FabricationAPIDuplicateIDException), rejected[duplicate]);
             Assert.Equal(typeof(FabricationAPIBadFormatException), rejected["NotAnAddin"]);
             Assert.Equal(typeof(FileNotFoundException), rejected["Missing"]);
+            Assert.Equal(typeof(System.Xml.XmlException), rejected["Broken.addin"]);
 
             int good = names.IndexOf(loaded), throwing = names.IndexOf("Throwing");
             Assert.Equal(loaded, AddInManager.FindAddinFile(good).Name);

@@ -141,7 +141,20 @@ namespace FabricationAddin
             // For each addin file, extract its information (name, class name, etc).
             for (int i = 0; i < addinFilepaths.Count; i++)
             {
-                addinInfo = ExtractAddinInfo(addinFilepaths[i]);
+                try
+                {
+                    addinInfo = ExtractAddinInfo(addinFilepaths[i]);
+                }
+                catch (XmlException ex)
+                {
+                    // A malformed addin file is recorded under its file name
+                    addinInfo = null;
+                    if (loadExceptions == null)
+                    {
+                        loadExceptions = new Dictionary<AddIn, Exception>();
+                    }
+                    loadExceptions.Add(new AddIn { Name = System.IO.Path.GetFileName(addinFilepaths[i]) }, ex);
+                }
                 if (addinInfo != null)
                 {
                     exception = null;
@@ -411,31 +424,31 @@ namespace FabricationAddin
                         }
                         else if (string.Compare(reader.Name, "Name", StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            name = reader.ReadElementContentAsString();
+                            name = reader.ReadString();
                         }
                         //string containing full file path of addin assembly
                         else if (string.Compare(reader.Name, "Assembly", StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            dll = reader.ReadElementContentAsString();
+                            dll = reader.ReadString();
                             assemblyNameRead = true;
                         }
                         // The fully-namespace qualified class name of the AddInMan subclass
                         else if (string.Compare(reader.Name, "FullClassName", StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            fullClassName = reader.ReadElementContentAsString();
+                            fullClassName = reader.ReadString();
                             assemblyClassRead = true;
                         }
                         else if (string.Compare(reader.Name, "AddInId", StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            addinId = reader.ReadElementContentAsString();
+                            addinId = reader.ReadString();
                         }
                         else if (string.Compare(reader.Name, "VendorId", StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            vendorId = reader.ReadElementContentAsString();
+                            vendorId = reader.ReadString();
                         }
                         else if (string.Compare(reader.Name, "VendorDescription", StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            vendorDescription = reader.ReadElementContentAsString();
+                            vendorDescription = reader.ReadString();
                         }
                         break;
                 }
