@@ -29,58 +29,58 @@ internal unsafe partial class Module1
     {
         return gApp;
     }
-    internal static void ayt(void* tracker, void* what)
+    internal static void FreeFromTracker(void* tracker, void* what)
     {
         Marshal.FreeHGlobal(new IntPtr(what));
     }
-    internal static uint ase(CommandEvt* evt)
+    internal static uint GetCommandId(CommandEvt* evt)
     {
         return evt->Id;
     }
-    internal static void aja(EstDuctFrame* frame, long state, int index)
+    internal static void SetState(EstDuctFrame* frame, long state, int index)
     {
-        akt(frame, (uint)state, index);
+        SetFrameState(frame, (uint)state, index);
     }
-    internal static void akt(EstDuctFrame* frame, uint state, int index)
+    internal static void SetFrameState(EstDuctFrame* frame, uint state, int index)
     {
         frame->State = state;
         frame->Index = index;
         Console.WriteLine("frame state {0}, index {1}", state, index);
     }
-    internal static int ale(EstDuctFrame* frame, int mask, int toggle, int flags, long data)
+    internal static int SetFrameToggle(EstDuctFrame* frame, int mask, int toggle, int flags, long data)
     {
         frame->Toggle = toggle;
         Console.WriteLine("frame toggle {0}", toggle);
         return 0;
     }
-    internal static void alr(EstDuctFrame* frame)
+    internal static void ResetFrame(EstDuctFrame* frame)
     {
         frame->State = 0;
         frame->Index = 0;
         frame->Toggle = 0;
         Console.WriteLine("frame reset");
     }
-    internal static void ajs(EstDuctFrame* frame)
+    internal static void ShowFrame(EstDuctFrame* frame)
     {
         Console.WriteLine("frame shown, state {0}, index {1}, toggle {2}", frame->State, frame->Index, frame->Toggle);
     }
-    internal static void azu(AppFrame* frame)
+    internal static void RunAppCommand(AppFrame* frame)
     {
         Console.WriteLine("application command");
     }
-    internal static long ash(Window* window)
+    internal static long GetWindowHandle(Window* window)
     {
         return window->Handle;
     }
-    internal static void bgr(void* db, long window)
+    internal static void RefreshDatabaseWindow(void* db, long window)
     {
         Console.WriteLine("database refreshed for window {0}", window);
     }
-    internal static void aia(void* app, RowMarker* rows)
+    internal static void UpdateJob(void* app, RowMarker* rows)
     {
         Console.WriteLine("job updated from the API, rows {0}", rows->Value);
     }
-    internal static void aib(void* app)
+    internal static void UpdateService(void* app)
     {
         Console.WriteLine("service updated from the API");
     }
@@ -112,51 +112,51 @@ internal unsafe partial class Module1
     {
         Console.WriteLine("takeoff classes registered");
     }
-    internal static void bhz(void* vars)
+    internal static void InitialiseAppVars(void* vars)
     {
         Console.WriteLine("application variables initialised");
     }
-    internal static void bif(void* vars)
+    internal static void StartLog(void* vars)
     {
         Console.WriteLine("log started");
     }
-    internal static void bih(void* vars, MapText* log)
+    internal static void WriteLog(void* vars, MapText* log)
     {
         Console.WriteLine("log written");
     }
-    internal static void aqw(MapText* mapText)
+    internal static void ClearMapText(MapText* mapText)
     {
         *mapText = default(MapText);
     }
-    internal static void any(FieldToken* value, int to)
+    internal static void SetFieldToken(FieldToken* value, int to)
     {
         value->Value = to;
     }
-    internal static void aoa(FieldHandle* value, int to)
+    internal static void SetFieldHandle(FieldHandle* value, int to)
     {
         value->Value = to;
     }
-    internal static void aoc(RowSpan* value, int to)
+    internal static void SetRowSpan(RowSpan* value, int to)
     {
         value->Value = to;
     }
-    internal static void aoe(RowMarker* value, int to)
+    internal static void SetRowMarker(RowMarker* value, int to)
     {
         value->Value = to;
     }
-    internal static void ani(TextCursor* value, int to)
+    internal static void SetTextCursor(TextCursor* value, int to)
     {
         value->Value = to;
     }
-    internal static void anb(CellDescriptor* value)
+    internal static void ClearCellDescriptor(CellDescriptor* value)
     {
         value->Value = 0;
     }
-    internal static void ano(CellIndex* value)
+    internal static void ClearCellIndex(CellIndex* value)
     {
         value->Value = 0;
     }
-    internal static void ant(CellCursor* value)
+    internal static void ClearCellCursor(CellCursor* value)
     {
         value->Value = 0;
     }
@@ -202,7 +202,7 @@ internal unsafe partial class Module1
             case "job":
                 RowMarker rows = new RowMarker { Value = n };
                 UpdateJobFromAPI(&rows);
-                ResetAq(&rows);
+                ResetRowMarker(&rows);
                 break;
             case "service":
                 UpdateServiceFromAPI();

@@ -13,41 +13,41 @@ internal unsafe partial class Module1
     }
     internal static void delete(void* what)
     {
-        ayt(MemoryTracker(), what);
+        FreeFromTracker(MemoryTracker(), what);
     }
     internal static void FreeTracked(void* what)
     {
-        ayt(MemoryTracker(), what);
+        FreeFromTracker(MemoryTracker(), what);
     }
     internal static void UpdateJobFromAPI(RowMarker* items)
     {
         if (gApp != null)
-            aia(gApp, items);
+            UpdateJob(gApp, items);
     }
     internal static void UpdateServiceFromAPI()
     {
         if (gApp != null)
-            aib(gApp);
+            UpdateService(gApp);
     }
     internal static void HandleFrame(EstDuctFrame* frame)
     {
-        ajs(frame);
+        ShowFrame(frame);
     }
     internal static int HandleSetState(EstDuctFrame* frame, CommandEvt* evt)
     {
-        aja(frame, 0L, 1);
+        SetState(frame, 0L, 1);
         return 0;
     }
     internal static int HandleReset(EstDuctFrame* frame, CommandEvt* evt)
     {
-        alr(frame);
+        ResetFrame(frame);
         return 0;
     }
     internal static int HandleStateCommand(EstDuctFrame* frame, CommandEvt* evt)
     {
         uint state;
         int index = -1;
-        uint commandId = ase(evt);
+        uint commandId = GetCommandId(evt);
         if (commandId - 31000u <= 4u)
         {
             state = 1u;
@@ -82,23 +82,23 @@ internal unsafe partial class Module1
                 return 0;
             }
         }
-        akt(frame, state, index);
+        SetFrameState(frame, state, index);
         return 0;
     }
     internal static int HandleAppCommand(EstDuctFrame* frame, CommandEvt* evt)
     {
-        azu((AppFrame*)frame);
+        RunAppCommand((AppFrame*)frame);
         return 0;
     }
     internal static int HandleToggleCommand(EstDuctFrame* frame, CommandEvt* evt)
     {
-        int toggle = ((ase(evt) == 809) ? 1 : 0);
-        return ale(frame, 255, toggle, 0, 0L);
+        int toggle = ((GetCommandId(evt) == 809) ? 1 : 0);
+        return SetFrameToggle(frame, 255, toggle, 0, 0L);
     }
     internal static void RefreshDatabase(EstDuctFrame* frame)
     {
-        long windowHandle = (frame != null) ? ash((Window*)frame) : 0L;
-        bgr(Database(), windowHandle);
+        long windowHandle = (frame != null) ? GetWindowHandle((Window*)frame) : 0L;
+        RefreshDatabaseWindow(Database(), windowHandle);
     }
     internal static int InitialiseAll()
     {
@@ -109,15 +109,15 @@ internal unsafe partial class Module1
         RegisterScriptingClasses();
         RegisterWinClasses();
         RegisterTakeoffClasses(1);
-        bhz(GetAppVar());
+        InitialiseAppVars(GetAppVar());
         return 1;
     }
     internal static uint LogAndGetTicks(EstDuctFrame* frame, MapText* log)
     {
         if (log != null)
         {
-            bif(GetAppVar());
-            bih(GetAppVar(), log);
+            StartLog(GetAppVar());
+            WriteLog(GetAppVar(), log);
         }
         return GetTickCount();
     }
@@ -163,37 +163,37 @@ internal unsafe partial class Module1
         *(long*)wrapper = intPtr.ToInt64();
         return wrapper;
     }
-    internal static void ResetAv(FieldToken* value)
+    internal static void ResetFieldToken(FieldToken* value)
     {
-        any(value, 0);
+        SetFieldToken(value, 0);
     }
-    internal static void ResetAu(FieldHandle* value)
+    internal static void ResetFieldHandle(FieldHandle* value)
     {
-        aoa(value, 0);
+        SetFieldHandle(value, 0);
     }
-    internal static void ResetAw(RowSpan* value)
+    internal static void ResetRowSpan(RowSpan* value)
     {
-        aoc(value, 0);
+        SetRowSpan(value, 0);
     }
-    internal static void ResetAq(RowMarker* value)
+    internal static void ResetRowMarker(RowMarker* value)
     {
-        aoe(value, 0);
+        SetRowMarker(value, 0);
     }
-    internal static void ResetAt(CellDescriptor* value)
+    internal static void ResetCellDescriptor(CellDescriptor* value)
     {
-        anb(value);
+        ClearCellDescriptor(value);
     }
-    internal static void ResetAr(TextCursor* value)
+    internal static void ResetTextCursor(TextCursor* value)
     {
-        ani(value, 0);
+        SetTextCursor(value, 0);
     }
-    internal static void ResetAo(CellIndex* value)
+    internal static void ResetCellIndex(CellIndex* value)
     {
-        ano(value);
+        ClearCellIndex(value);
     }
-    internal static void ResetAp(CellCursor* value)
+    internal static void ResetCellCursor(CellCursor* value)
     {
-        ant(value);
+        ClearCellCursor(value);
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
@@ -579,7 +579,7 @@ internal unsafe partial class Module1
 struct MapText {
     private long _storage;
     [System.Runtime.CompilerServices.SpecialName]
-    public static unsafe void ResetMapText(MapText* mapText) => Module1.aqw(mapText);
+    public static unsafe void ResetMapText(MapText* mapText) => Module1.ClearMapText(mapText);
 }
 
 namespace b
