@@ -78,27 +78,27 @@ namespace Fabrication.Tests
         {
             // End what an earlier start left, then start clean.
             Module1.OnModuleUnload(null, EventArgs.Empty);
-            Module1.ResetFieldAgw();
-            int unloadHandlers = b.ModuleUninitializer._ModuleUninitializer.Count;
-            b.LanguageSupport support;
+            Module1.ResetUnloadStarted();
+            int unloadHandlers = CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.Count;
+            CrtImplementationDetails.LanguageSupport support;
             Module1.AllocLoadError(&support);
             Module1.LoadModuleSafely(&support);
             Module1.FreeLoadError(&support);
-            Assert.Equal(unloadHandlers + 1, b.ModuleUninitializer._ModuleUninitializer.Count);
+            Assert.Equal(unloadHandlers + 1, CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.Count);
             Assert.True(Module1.HasStoredValue());
-            Assert.Equal(2, Module1.agu);
-            Assert.True(Module1.agr != null && Module1.__onexitbegin_app_domain != null);
+            Assert.Equal(2, Module1.__lock_count);
+            Assert.True(Module1.__onexitbegin_m != null && Module1.__onexitbegin_app_domain != null);
 
             Module1.OnModuleUnload(null, EventArgs.Empty);
-            Assert.True(Module1.agr == null && Module1.__onexitbegin_app_domain == null);
-            Assert.Equal(0, Module1.agu);
+            Assert.True(Module1.__onexitbegin_m == null && Module1.__onexitbegin_app_domain == null);
+            Assert.Equal(0, Module1.__lock_count);
             Assert.False(Module1.HasStoredValue());
         }
 
         [Fact]
         public void NestedLoadFailureKeepsBothExceptions()
         {
-            b.ModuleLoadExceptionHandlerException thrown = Assert.Throws<b.ModuleLoadExceptionHandlerException>(
+            CrtImplementationDetails.ModuleLoadExceptionHandlerException thrown = Assert.Throws<CrtImplementationDetails.ModuleLoadExceptionHandlerException>(
                 () => Module1.ThrowNestedException(new InvalidOperationException("primary failure"), new ArgumentException("nested failure")));
             Assert.Contains("primary failure", thrown.ToString());
             Assert.Contains("nested failure", thrown.ToString());
@@ -108,7 +108,7 @@ namespace Fabrication.Tests
             {
                 formatter.Serialize(stream, thrown);
                 stream.Position = 0;
-                b.ModuleLoadExceptionHandlerException copy = (b.ModuleLoadExceptionHandlerException)formatter.Deserialize(stream);
+                CrtImplementationDetails.ModuleLoadExceptionHandlerException copy = (CrtImplementationDetails.ModuleLoadExceptionHandlerException)formatter.Deserialize(stream);
                 Assert.Equal("nested failure", copy.NestedException.Message);
                 Assert.Equal("primary failure", copy.InnerException.Message);
             }

@@ -5,41 +5,41 @@ using System.Runtime.InteropServices;
 
 internal unsafe partial class Module1
 {
-    internal static long agt;
-    internal static int agu;
-    internal static void* agr;
-    internal static void* agv;
-    internal static ulong ags;
+    internal static long __lock_handle;
+    internal static int __lock_count;
+    internal static void* __onexitbegin_m;
+    internal static void* __onexitend_m;
+    internal static ulong __exit_list_size;
     internal static void* __onexitbegin_app_domain;
     internal static void* __onexitend_app_domain;
     internal static ulong __exit_list_size_app_domain;
     internal static uint __scrt_native_dllmain_reason = uint.MaxValue;
     internal static __scrt_native_startup_state __scrt_current_native_startup_state;
-    internal static bool ahb, ahd, ahg, ahh, ahj;
-    internal static int ahe, ahf, agw;
-    internal static b.Progress aha, agy, ahi, ahk;
+    internal static bool __exit_flag, __default_domain_initialised, __native_started, __is_default_domain, ahj;
+    internal static int __module_load_count, __app_domain_initialised, __unload_started;
+    internal static CrtImplementationDetails.Progress aha, agy, ahi, ahk;
 
-    internal static void aot(object value)
+    internal static void SetLockObject(object value)
     {
         if (GetStoredValue() == null)
         {
-            agt = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToInt64();
+            __lock_handle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToInt64();
         }
         else
         {
-            GCHandle gCHandle = GCHandle.FromIntPtr(new IntPtr(agt));
+            GCHandle gCHandle = GCHandle.FromIntPtr(new IntPtr(__lock_handle));
             gCHandle.Target = value;
         }
     }
-    internal static object aou()
+    internal static object GetLockObject()
     {
         ValueType stored = GetStoredValue();
         return (stored != null) ? ((GCHandle)stored).Target : null;
     }
-    internal static void aov()
+    internal static void FreeLockHandle()
     {
-        GCHandle.FromIntPtr(new IntPtr(agt)).Free();
-        agt = 0;
+        GCHandle.FromIntPtr(new IntPtr(__lock_handle)).Free();
+        __lock_handle = 0;
     }
     internal static void* EncodePointer(void* pointer)
     {
@@ -49,24 +49,24 @@ internal unsafe partial class Module1
     {
         return (uint)Environment.TickCount;
     }
-    internal static void aqf(b.LanguageSupport* support)
+    internal static void InitialiseModule(CrtImplementationDetails.LanguageSupport* support)
     {
-        ahh = AppDomain.CurrentDomain.IsDefaultAppDomain();
-        if (ahh)
+        __is_default_domain = AppDomain.CurrentDomain.IsDefaultAppDomain();
+        if (__is_default_domain)
         {
             ReportDefaultAppDomainFailure(support);
         }
         _initatexit_app_domain();
-        ahf = 1;
+        __app_domain_initialised = 1;
         ReportUnloadRegistrationFailure(support);
     }
-    internal static void apr()
+    internal static void InitialiseDefaultDomain()
     {
-        ahd = (_initatexit_m() == 1);
+        __default_domain_initialised = (_initatexit_m() == 1);
     }
     internal static void _exit_callback()
     {
-        FreeExitList(ref agr, ref agv, ref ags);
+        FreeExitList(ref __onexitbegin_m, ref __onexitend_m, ref __exit_list_size);
     }
     internal static void _app_exit_callback()
     {
@@ -87,13 +87,13 @@ internal unsafe partial class Module1
     {
         Console.Out.Flush();
     }
-    internal static void aqi()
+    internal static void RunProcessExitCallbacks()
     {
         RunExitCallbacks(null);
     }
-    internal static bool apn()
+    internal static bool HasProcessExitList()
     {
-        return agr != null;
+        return __onexitbegin_m != null;
     }
     internal static bool apo()
     {
@@ -112,7 +112,7 @@ struct HandleWrapper {
     private long _storage;
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
     enum Progress { NotStarted, Started, Finished }
 
@@ -124,7 +124,7 @@ namespace b
     class ThisModule { }
 }
 
-namespace c
+namespace CrtImplementationDetails
 {
     struct __clr_placement_new_t { }
 }

@@ -8,7 +8,7 @@ using System.Threading;
 
 internal unsafe partial class Module1
 {
-    internal static void delete(void* A_0, void* A_1, c.__clr_placement_new_t A_2)
+    internal static void delete(void* A_0, void* A_1, CrtImplementationDetails.__clr_placement_new_t A_2)
     {
     }
     internal static void delete(void* what)
@@ -199,9 +199,9 @@ internal unsafe partial class Module1
     [System.Security.SecurityCritical]
     internal static ValueType GetStoredValue()
     {
-        if (agt != 0)
+        if (__lock_handle != 0)
         {
-            IntPtr intPtr = new IntPtr(agt);
+            IntPtr intPtr = new IntPtr(__lock_handle);
             return GCHandle.FromIntPtr(intPtr);
         }
         return null;
@@ -210,15 +210,15 @@ internal unsafe partial class Module1
     [System.Security.SecurityCritical]
     internal static void SetStoredValue(object value)
     {
-        agt = 0;
-        aot(value);
+        __lock_handle = 0;
+        SetLockObject(value);
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool HasStoredValue()
     {
-        return aou() != null;
+        return GetLockObject() != null;
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
@@ -227,31 +227,31 @@ internal unsafe partial class Module1
         if (!HasStoredValue())
         {
             SetStoredValue(new object());
-            agu = 0;
+            __lock_count = 0;
         }
-        agu = agu + 1;
+        __lock_count = __lock_count + 1;
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
     internal static void ReleaseLockCount()
     {
-        agu = agu + (-1);
-        if (agu == 0)
+        __lock_count = __lock_count + (-1);
+        if (__lock_count == 0)
         {
-            aov();
+            FreeLockHandle();
         }
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
     internal static void EnterMonitor()
     {
-        Monitor.Enter(aou());
+        Monitor.Enter(GetLockObject());
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
     internal static void ExitMonitor()
     {
-        Monitor.Exit(aou());
+        Monitor.Exit(GetLockObject());
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
@@ -302,9 +302,9 @@ internal unsafe partial class Module1
         if (((IsInitialised()) == result))
         {
             IntPtr intPtr = Marshal.AllocHGlobal(256);
-            agr = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
-            agv = agr;
-            ags = 32ul;
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size = 32ul;
             result2 = 1;
         }
         return result2;
@@ -325,19 +325,19 @@ internal unsafe partial class Module1
     }
     internal static void ThrowNestedException(Exception innerException, Exception nestedException)
     {
-        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
     internal static void ThrowModuleLoadException(string errorMessage)
     {
-        throw new b.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
     internal static void ThrowModuleLoadExceptionWithInner(string errorMessage, Exception innerException)
     {
-        throw new b.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
     internal static void RegisterUnloadHandler(EventHandler handler)
     {
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool __scrt_is_safe_for_managed_code()
@@ -361,50 +361,50 @@ internal unsafe partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ShouldRunExitCallbacks()
     {
-        return (apn() && !ahd) || (apo() && !ahj && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized);
+        return (HasProcessExitList() && !__default_domain_initialised) || (apo() && !ahj && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized);
     }
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool GetExitFlag()
     {
-        return ahb;
+        return __exit_flag;
     }
-    internal static void ResetFieldAhf()
+    internal static void ResetAppDomainInitialised()
     {
-        ahf = 0;
+        __app_domain_initialised = 0;
     }
-    internal static void ResetFieldAgw()
+    internal static void ResetUnloadStarted()
     {
-        agw = 0;
+        __unload_started = 0;
     }
-    internal static void ResetFieldAhh()
+    internal static void ResetIsDefaultDomain()
     {
-        ahh = false;
+        __is_default_domain = false;
     }
     internal static void ResetProgressAhi()
     {
-        ahi = b.Progress.NotStarted;
+        ahi = CrtImplementationDetails.Progress.NotStarted;
     }
     internal static void ResetProgressAgy()
     {
-        agy = b.Progress.NotStarted;
+        agy = CrtImplementationDetails.Progress.NotStarted;
     }
     internal static void ResetProgressAhk()
     {
-        ahk = b.Progress.NotStarted;
+        ahk = CrtImplementationDetails.Progress.NotStarted;
     }
     internal static void ResetProgressAha()
     {
-        aha = b.Progress.NotStarted;
+        aha = CrtImplementationDetails.Progress.NotStarted;
     }
     [System.Security.SecuritySafeCritical]
-    internal static void ReportDefaultAppDomainFailure(b.LanguageSupport* support)
+    internal static void ReportDefaultAppDomainFailure(CrtImplementationDetails.LanguageSupport* support)
     {
         WriteLoadError((PointerWrapper*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        apr();
+        InitialiseDefaultDomain();
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static void ReportUnloadRegistrationFailure(b.LanguageSupport* support)
+    internal static void ReportUnloadRegistrationFailure(CrtImplementationDetails.LanguageSupport* support)
     {
         WriteLoadError((PointerWrapper*)support, "The C++ module failed to load during registration for the unload events.\n");
         RegisterUnloadHandler(new EventHandler(OnModuleUnload));
@@ -418,12 +418,12 @@ internal unsafe partial class Module1
     internal static int RunExitCallbacks(void* cookie)
     {
         _exit_callback();
-        ahd = false;
-        if (ahg)
+        __default_domain_initialised = false;
+        if (__native_started)
         {
             _cexit();
             __scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
-            ahg = false;
+            __native_started = false;
         }
         ahj = false;
         return 0;
@@ -433,15 +433,15 @@ internal unsafe partial class Module1
     [System.Security.SecurityCritical]
     internal static void OnModuleUnload(object _, EventArgs __)
     {
-        if (ahf != 0)
+        if (__app_domain_initialised != 0)
         {
-            if ((System.Threading.Interlocked.Exchange(ref agw, 1)) == 0)
+            if ((System.Threading.Interlocked.Exchange(ref __unload_started, 1)) == 0)
             {
-                bool flag = (System.Threading.Interlocked.Decrement(ref ahe)) == 0;
+                bool flag = (System.Threading.Interlocked.Decrement(ref __module_load_count)) == 0;
                 RunAppExitCallback();
                 if (flag)
                 {
-                    aqi();
+                    RunProcessExitCallbacks();
                 }
             }
         }
@@ -449,15 +449,15 @@ internal unsafe partial class Module1
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal static void HandleUnloadFailure(b.LanguageSupport* support, Exception innerException)
+    internal static void HandleUnloadFailure(CrtImplementationDetails.LanguageSupport* support, Exception innerException)
     {
         try
         {
-            bool flag = (System.Threading.Interlocked.Decrement(ref ahe)) == 0;
+            bool flag = (System.Threading.Interlocked.Decrement(ref __module_load_count)) == 0;
             RunAppExitCallback();
             if (flag)
             {
-                aqi();
+                RunProcessExitCallbacks();
             }
         }
         catch (Exception nestedException)
@@ -470,20 +470,20 @@ internal unsafe partial class Module1
         }
     }
     [System.Security.SecurityCritical]
-    internal static b.LanguageSupport* AllocLoadError(b.LanguageSupport* support)
+    internal static CrtImplementationDetails.LanguageSupport* AllocLoadError(CrtImplementationDetails.LanguageSupport* support)
     {
         AllocLoadErrorHandle((PointerWrapper*)support);
         return support;
     }
     [System.Security.SecurityCritical]
-    internal static void FreeLoadError(b.LanguageSupport* support)
+    internal static void FreeLoadError(CrtImplementationDetails.LanguageSupport* support)
     {
         FreeLoadErrorHandle((PointerWrapper*)support);
     }
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static void LoadModuleSafely(b.LanguageSupport* support)
+    internal static void LoadModuleSafely(CrtImplementationDetails.LanguageSupport* support)
     {
         bool flag = false;
         RuntimeHelpers.PrepareConstrainedRegions();
@@ -496,10 +496,10 @@ internal unsafe partial class Module1
             }
             finally
             {
-                System.Threading.Interlocked.Increment(ref ahe);
+                System.Threading.Interlocked.Increment(ref __module_load_count);
                 flag = true;
             }
-            aqf(support);
+            InitialiseModule(support);
         }
         catch (Exception innerException)
         {
@@ -555,7 +555,7 @@ internal unsafe partial class Module1
     [System.Diagnostics.DebuggerStepThrough]
     internal static System.ModuleHandle GetThisModuleHandle()
     {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
@@ -582,7 +582,7 @@ struct MapText {
     public static unsafe void ResetMapText(MapText* mapText) => Module1.ClearMapText(mapText);
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
     [System.Serializable]
     class ModuleLoadException : Exception {

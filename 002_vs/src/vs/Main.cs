@@ -6,7 +6,7 @@ internal unsafe partial class Module1
 {
     internal static int Main()
     {
-        b.LanguageSupport support;
+        CrtImplementationDetails.LanguageSupport support;
         AllocLoadError(&support);
         try
         {
