@@ -835,12 +835,12 @@ struct AddressBookDatabase {
 }
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 360)]
 [System.Runtime.CompilerServices.NativeCppClass]
-struct JalranixADPWrapper {
+struct ADPWrapper {
     private long _storage;
 }
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 16)]
 [System.Runtime.CompilerServices.NativeCppClass]
-struct JalranixIDSDKWrapper {
+struct IDSDKWrapper {
     private long _storage;
 }
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 848)]
