@@ -74,7 +74,7 @@ namespace FabricationAddin
             String addinFileNameMask;
             String localAppDataAddinFolderName;
             String appDataAddinFolderName;
-            String fabApp = "2025" + '\0';
+            String fabApp = "2025";
             DirectoryInfo appDataAddinFolderInfo = null;
             DirectoryInfo localAppDataAddinFolderInfo = null;
             FileInfo[] appDataAddinFiles = null;
@@ -90,7 +90,7 @@ namespace FabricationAddin
 
             // All Addins must have the 'addin' file type.
             addinFileNameMask = "*.addin";
-            appDataAddinFolderName = System.IO.Path.Combine("Autodesk", "Fabrication", "Addins", fabApp.Replace("\0", string.Empty));
+            appDataAddinFolderName = System.IO.Path.Combine("Autodesk", "Fabrication", "Addins", fabApp);
             localAppDataAddinFolderName = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), appDataAddinFolderName);
             appDataAddinFolderName = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), appDataAddinFolderName);
 
@@ -249,7 +249,7 @@ namespace FabricationAddin
                     addinApplication = addin.AddinApplication;
                     if (addinApplication != null)
                     {
-                        ((IDisposable)addinApplication).Dispose();
+                        addinApplication.Dispose();
                     }
                     AppDomain.Unload(addin.AddinAppDomain);
                 }
@@ -312,7 +312,6 @@ namespace FabricationAddin
         private static Boolean RunAddinHealthCheck(AddIn addin, ref Exception returnException)
         {
             Boolean result = false;
-            Exception innerException = null;
 
             try
             {
@@ -325,8 +324,7 @@ namespace FabricationAddin
             }
             catch (Exception ex)
             {
-                innerException = ex;
-                returnException = innerException;
+                returnException = ex;
             }
             return result;
         }

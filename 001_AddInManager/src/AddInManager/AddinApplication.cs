@@ -59,7 +59,6 @@ namespace FabricationAddin
         /// Method is unsucccesful otherwise</returns>
         public bool InspectAssembly(ref Exception returnException)
         {
-            Exception exception = null;
             bool retVal = false;
             if(! string.IsNullOrEmpty(mAssemblyPath) && ! string.IsNullOrEmpty(mFullClassName))
             {
@@ -82,8 +81,7 @@ namespace FabricationAddin
                 }
                 catch(Exception ie)
                 {
-                    exception = ie;
-                    returnException = exception;
+                    returnException = ie;
                 }
                 
             }
@@ -100,8 +98,6 @@ namespace FabricationAddin
         public bool Execute(ref Exception returnException)
         {
             bool success = false;
-            Exception exception = null;
-            System.Reflection.TargetInvocationException te = null;
             try
             {
                 mInfoExecute.Invoke(mObj, null);
@@ -109,13 +105,11 @@ namespace FabricationAddin
             }
             catch(System.Reflection.TargetInvocationException ti)
             {
-                te = ti;
-                returnException = te;
+                returnException = ti;
             }
             catch(Exception e)
             {
-                exception = e;
-                returnException = exception;
+                returnException = e;
             }
             GC.KeepAlive(this);
             return success;
@@ -140,8 +134,7 @@ namespace FabricationAddin
 
         public override object InitializeLifetimeService()
         {
-            object lifeTimeService = null;
-            return lifeTimeService;
+            return null;
         }
         #region IDispose Resources
 
