@@ -126,16 +126,14 @@ internal unsafe partial class Module1
     {
         IntPtr intPtr = new IntPtr(*(long*)wrapper);
         GCHandle gCHandle = GCHandle.FromIntPtr(intPtr);
-        FabricationUI.FabRibbon fabRibbon = (FabricationUI.FabRibbon)gCHandle.Target;
-        return fabRibbon;
+        return (FabricationUI.FabRibbon)gCHandle.Target;
     }
     [System.Security.SecuritySafeCritical]
     internal static FabricationUI.FabRibbon ReadRibbonHandleCopy(HandleWrapper* wrapper)
     {
         IntPtr intPtr = new IntPtr(*(long*)wrapper);
         GCHandle gCHandle = GCHandle.FromIntPtr(intPtr);
-        FabricationUI.FabRibbon fabRibbon = (FabricationUI.FabRibbon)gCHandle.Target;
-        return fabRibbon;
+        return (FabricationUI.FabRibbon)gCHandle.Target;
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
@@ -229,13 +227,13 @@ internal unsafe partial class Module1
             SetStoredValue(new object());
             __lock_count = 0;
         }
-        __lock_count = __lock_count + 1;
+        __lock_count++;
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
     internal static void ReleaseLockCount()
     {
-        __lock_count = __lock_count + (-1);
+        __lock_count--;
         if (__lock_count == 0)
         {
             FreeLockHandle();
@@ -297,24 +295,22 @@ internal unsafe partial class Module1
     [System.Security.SecurityCritical]
     internal static int _initatexit_m()
     {
-        bool result = true;
-        int result2 = 0;
-        if (((IsInitialised()) == result))
+        int result = 0;
+        if (IsInitialised())
         {
             IntPtr intPtr = Marshal.AllocHGlobal(256);
             __onexitbegin_m = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
             __onexitend_m = __onexitbegin_m;
             __exit_list_size = 32ul;
-            result2 = 1;
+            result = 1;
         }
-        return result2;
+        return result;
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
     internal static int _initatexit_app_domain()
     {
-        bool result = true;
-        if (((IsInitialised()) == result))
+        if (IsInitialised())
         {
             IntPtr intPtr = Marshal.AllocHGlobal(256);
             __onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
@@ -435,9 +431,9 @@ internal unsafe partial class Module1
     {
         if (__app_domain_initialised != 0)
         {
-            if ((System.Threading.Interlocked.Exchange(ref __unload_started, 1)) == 0)
+            if (Interlocked.Exchange(ref __unload_started, 1) == 0)
             {
-                bool flag = (System.Threading.Interlocked.Decrement(ref __module_load_count)) == 0;
+                bool flag = Interlocked.Decrement(ref __module_load_count) == 0;
                 RunAppExitCallback();
                 if (flag)
                 {
@@ -453,7 +449,7 @@ internal unsafe partial class Module1
     {
         try
         {
-            bool flag = (System.Threading.Interlocked.Decrement(ref __module_load_count)) == 0;
+            bool flag = Interlocked.Decrement(ref __module_load_count) == 0;
             RunAppExitCallback();
             if (flag)
             {
@@ -496,7 +492,7 @@ internal unsafe partial class Module1
             }
             finally
             {
-                System.Threading.Interlocked.Increment(ref __module_load_count);
+                Interlocked.Increment(ref __module_load_count);
                 flag = true;
             }
             InitialiseModule(support);
@@ -523,8 +519,7 @@ internal unsafe partial class Module1
     {
         IntPtr intPtr = new IntPtr(*(long*)wrapper);
         GCHandle gCHandle = GCHandle.FromIntPtr(intPtr);
-        string result = (string)gCHandle.Target;
-        return result;
+        return (string)gCHandle.Target;
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
