@@ -8,7 +8,7 @@ using System.Threading;
 
 internal unsafe partial class Module1
 {
-    internal static void delete(void* A_0, void* A_1, CrtImplementationDetails.__clr_placement_new_t A_2)
+    internal static void delete(void* what, void* place, CrtImplementationDetails.__clr_placement_new_t tag)
     {
     }
     internal static void delete(void* what)
